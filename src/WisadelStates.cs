@@ -1,0 +1,12 @@
+namespace WisadelMod.Survivors.Wisadel
+{
+    /// <summary>
+    /// Registration point for the survivor's entity states; Init adds none.
+    /// </summary>
+    public static class WisadelStates
+    {
+        public static void Init()
+        {
+        }
+    }
+}
