@@ -7,7 +7,6 @@ using EntityStates;
 using UnityEngine.Networking;
 using WisadelMod.Modules;
 using WisadelMod.Modules.BaseStates;
-using WisadelMod.Survivors.Wisadel.Content;
 using R2API;
 
 namespace WisadelMod.Survivors.Wisadel

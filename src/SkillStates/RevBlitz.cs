@@ -103,7 +103,7 @@ namespace WisadelMod.Survivors.Wisadel.SkillStates
                 // The beam first heads to the raycast end point, and on a hurtbox hit it is
                 // retargeted to follow the enemy's transform instead.
                 beam.GetComponent<LerpToPos>().StartMovingTo(target.transform, 256f);
-                WisadelStaticValues.AddMarkTo(target.body, characterBody.teamComponent.teamIndex);
+                WisadelStaticValues.AddMarkTo(target.body, characterBody);
             }
 
             return result;
