@@ -280,15 +280,17 @@ namespace UnityEngine
 
         private static void DestroyNow(Object obj)
         {
-            if (obj.destroyed) return;
+            if (obj.destroyed || obj is Transform) return;
             if (obj is GameObject gameObject)
             {
-                foreach (Transform child in gameObject.transform.children.ToList()) DestroyNow(child.gameObject);
-                foreach (Component component in gameObject.components.Skip(1).ToList()) DestroyNow(component);
+                // Every component hears OnDestroy while its siblings are still there.
+                List<GameObject> hierarchy = Hierarchy(gameObject).ToList();
+                foreach (MonoBehaviour behaviour in hierarchy.SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList())
+                    if (behaviour.awoken && !behaviour.destroyed) Call(behaviour, "OnDestroy");
+                foreach (Object part in hierarchy.SelectMany(o => o.components).Concat<Object>(hierarchy)) part.destroyed = true;
                 gameObject.transform.SetParent(null, false);
-                gameObject.transform.destroyed = true;
             }
-            else if (obj is Component component && !(obj is Transform))
+            else if (obj is Component component)
             {
                 if (component is MonoBehaviour behaviour && behaviour.awoken) Call(behaviour, "OnDestroy");
                 component.gameObject.components.Remove(component);
