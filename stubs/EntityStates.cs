@@ -31,7 +31,7 @@ namespace EntityStates
     public class EntityState
     {
         public EntityStateMachine outer;
-        public float fixedAge, age;
+        public float fixedAge;
 
         public GameObject gameObject => outer.gameObject;
         public Transform transform => outer.transform;
@@ -48,8 +48,6 @@ namespace EntityStates
         public virtual void OnExit() { }
 
         public virtual void FixedUpdate() => fixedAge += Time.fixedDeltaTime;
-
-        public virtual void Update() => age += Time.deltaTime;
 
         public virtual InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Any;
 

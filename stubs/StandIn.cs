@@ -245,7 +245,6 @@ namespace StandIn
                 if (register == null) continue;
                 var achievement = (BaseAchievement)Activator.CreateInstance(type);
                 achievement.unlockableRewardIdentifier = register.unlockableRewardIdentifier;
-                achievement.OnInstall();
                 achievements.Add(achievement);
             }
             return plugin;

@@ -503,8 +503,6 @@ namespace RoR2
             else state?.FixedUpdate();
         }
 
-        private void Update() => state?.Update();
-
         private void OnDestroy() => state?.OnExit();
     }
 

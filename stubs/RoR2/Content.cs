@@ -125,17 +125,12 @@ namespace RoR2
     [AttributeUsage(AttributeTargets.Class)]
     public class RegisterAchievementAttribute : Attribute
     {
-        public readonly string identifier, unlockableRewardIdentifier, prerequisiteAchievementIdentifier;
-        public readonly uint lunarCoinReward;
-        public readonly Type serverTrackerType;
+        public readonly string identifier, unlockableRewardIdentifier;
 
         public RegisterAchievementAttribute(string identifier, string unlockableRewardIdentifier, string prerequisiteAchievementIdentifier, uint lunarCoinReward, Type serverTrackerType = null)
         {
             this.identifier = identifier;
             this.unlockableRewardIdentifier = unlockableRewardIdentifier;
-            this.prerequisiteAchievementIdentifier = prerequisiteAchievementIdentifier;
-            this.lunarCoinReward = lunarCoinReward;
-            this.serverTrackerType = serverTrackerType;
         }
     }
 
@@ -191,8 +186,6 @@ namespace RoR2.Achievements
         internal bool meetsBodyRequirement;
 
         public virtual BodyIndex LookUpRequiredBodyIndex() => BodyIndex.None;
-
-        public virtual void OnInstall() { }
 
         public virtual void OnBodyRequirementMet() { }
 

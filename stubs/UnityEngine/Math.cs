@@ -113,7 +113,6 @@ namespace UnityEngine
         public const float Deg2Rad = (float)(Math.PI / 180.0);
         public static int Min(int a, int b) => Math.Min(a, b);
         public static float Min(float a, float b) => Math.Min(a, b);
-        public static float Max(float a, float b) => Math.Max(a, b);
         public static float Abs(float f) => Math.Abs(f);
         public static float Pow(float f, float p) => (float)Math.Pow(f, p);
         public static float Clamp01(float value) => Math.Max(0f, Math.Min(1f, value));
@@ -155,14 +154,14 @@ namespace UnityEngine
     [Serializable]
     public struct LayerMask
     {
-        private static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Ragdoll", "Collide With Characters Only", "", "World", "Projectile", "Debris", "CollideWithCharacterHullOnly", "Pickups", "Entity", "", "", "", "", "", "EntityPrecise" };
+        private static readonly Dictionary<string, int> layers = new Dictionary<string, int> { ["Default"] = 0, ["World"] = 11, ["EntityPrecise"] = 22 };
 
         public int value;
 
         public static implicit operator int(LayerMask mask) => mask.value;
         public static implicit operator LayerMask(int value) => new LayerMask { value = value };
 
-        public static int NameToLayer(string layerName) => Array.IndexOf(names, layerName);
+        public static int NameToLayer(string layerName) => layers.TryGetValue(layerName, out int layer) ? layer : -1;
     }
 
     public static class Random
@@ -178,7 +177,6 @@ namespace UnityEngine
     {
         public static float fixedDeltaTime = 0.02f;
         public static float deltaTime { get; internal set; } = 0.02f;
-        public static float time { get; internal set; }
         public static int frameCount { get; internal set; }
     }
 

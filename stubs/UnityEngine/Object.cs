@@ -76,8 +76,6 @@ namespace UnityEngine
 
         internal bool inScene => !transform.root.gameObject.isPrefab && !destroyed;
 
-        public void SetActive(bool value) => activeSelf = value;
-
         internal void Attach(Component component)
         {
             component.gameObject = this;
@@ -255,7 +253,6 @@ namespace UnityEngine
                 routines.Remove(entry);
                 if (entry.owner && entry.routine.MoveNext()) routines.Add((entry.owner, entry.routine, Time.frameCount));
             }
-            Time.time += Time.deltaTime;
             EndFrame();
         }
 
