@@ -33,7 +33,7 @@ namespace WisadelHost
                 {
                     Run(words);
                 }
-                catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException || e is InvalidOperationException)
+                catch (Exception)
                 {
                     Console.WriteLine(Usage);
                 }
