@@ -19,6 +19,29 @@ namespace WisadelMod.Survivors.Wisadel
             baseAI.aimVectorDampTime = 0.1f;
             baseAI.aimVectorMaxSpeed = 360;
 
+            // Ahead of Double Tap, which shares its range and is always ready, so a ready bomb
+            // is used first.
+            AISkillDriver bomb = masterPrefab.AddComponent<AISkillDriver>();
+            bomb.customName = "Bomb and Weave";
+            bomb.skillSlot = SkillSlot.Utility;
+            bomb.requireSkillReady = true;
+            bomb.minDistance = 8f;
+            bomb.maxDistance = 20f;
+            bomb.selectionRequiresTargetLoS = true;
+            bomb.selectionRequiresOnGround = false;
+            bomb.selectionRequiresAimTarget = false;
+            bomb.maxTimesSelected = -1;
+            bomb.moveTargetType = AISkillDriver.TargetType.CurrentEnemy;
+            bomb.activationRequiresTargetLoS = false;
+            bomb.activationRequiresAimTargetLoS = false;
+            bomb.activationRequiresAimConfirmation = false;
+            bomb.movementType = AISkillDriver.MovementType.StrafeMovetarget;
+            bomb.moveInputScale = 1f;
+            bomb.aimType = AISkillDriver.AimType.AtMoveTarget;
+            bomb.buttonPressType = AISkillDriver.ButtonPressType.Hold;
+            // 0 lets the AI re-evaluate right away instead of holding this driver.
+            bomb.driverUpdateTimerOverride = 0f;
+
             AISkillDriver primary = masterPrefab.AddComponent<AISkillDriver>();
             primary.customName = "Double Tap";
             primary.skillSlot = SkillSlot.Primary;
@@ -60,8 +83,7 @@ namespace WisadelMod.Survivors.Wisadel
             AISkillDriver placeMonolith = masterPrefab.AddComponent<AISkillDriver>();
             placeMonolith.customName = "Place Turret";
             placeMonolith.skillSlot = SkillSlot.Secondary;
-            // Needs a ready charge; otherwise selection falls through to the utility and later
-            // drivers.
+            // Needs a ready charge; otherwise selection falls through to the later drivers.
             placeMonolith.requireSkillReady = true;
             placeMonolith.minDistance = 0f;
             placeMonolith.maxDistance = 30f;
@@ -79,27 +101,6 @@ namespace WisadelMod.Survivors.Wisadel
             placeMonolith.buttonPressType = AISkillDriver.ButtonPressType.TapContinuous;
             // noRepeat stops this driver from being picked twice in a row.
             placeMonolith.noRepeat = true;
-
-            AISkillDriver bomb = masterPrefab.AddComponent<AISkillDriver>();
-            bomb.customName = "Bomb and Weave";
-            bomb.skillSlot = SkillSlot.Utility;
-            bomb.requireSkillReady = true;
-            bomb.minDistance = 8f;
-            bomb.maxDistance = 20f;
-            bomb.selectionRequiresTargetLoS = true;
-            bomb.selectionRequiresOnGround = false;
-            bomb.selectionRequiresAimTarget = false;
-            bomb.maxTimesSelected = -1;
-            bomb.moveTargetType = AISkillDriver.TargetType.CurrentEnemy;
-            bomb.activationRequiresTargetLoS = false;
-            bomb.activationRequiresAimTargetLoS = false;
-            bomb.activationRequiresAimConfirmation = false;
-            bomb.movementType = AISkillDriver.MovementType.StrafeMovetarget;
-            bomb.moveInputScale = 1f;
-            bomb.aimType = AISkillDriver.AimType.AtMoveTarget;
-            bomb.buttonPressType = AISkillDriver.ButtonPressType.Hold;
-            // 0 lets the AI re-evaluate right away instead of holding this driver.
-            bomb.driverUpdateTimerOverride = 0f;
 
             AISkillDriver revenant = masterPrefab.AddComponent<AISkillDriver>();
             revenant.customName = "Enter Dawn";
@@ -122,13 +123,13 @@ namespace WisadelMod.Survivors.Wisadel
             revenant.aimType = AISkillDriver.AimType.AtMoveTarget;
             revenant.buttonPressType = AISkillDriver.ButtonPressType.Hold;
 
-            // Uses no skill. With unbounded range, it catches any target the skill drivers above
-            // rejected and moves toward it.
+            // Uses no skill. Beyond 15 units, it catches any target the skill drivers above
+            // rejected and moves toward it; closer in, Flee below takes over.
             AISkillDriver chaseSecondaryTarget = masterPrefab.AddComponent<AISkillDriver>();
             chaseSecondaryTarget.customName = "Chase";
             chaseSecondaryTarget.skillSlot = SkillSlot.None;
             chaseSecondaryTarget.requireSkillReady = false;
-            chaseSecondaryTarget.minDistance = 0f;
+            chaseSecondaryTarget.minDistance = 15f;
             chaseSecondaryTarget.maxDistance = float.PositiveInfinity;
             chaseSecondaryTarget.moveTargetType = AISkillDriver.TargetType.CurrentEnemy;
             chaseSecondaryTarget.activationRequiresTargetLoS = false;

@@ -512,12 +512,7 @@ namespace WisadelMod.Survivors.Wisadel
             col.height = 3.6f;
             col.radius = 1f;
 
-            //deathstate which im sure is definitely going to work /s
-            Deployable deploy = newBody.GetComponent<Deployable>();
             HealthComponent hc = newBody.GetComponent<HealthComponent>();
-            // Undeploying, for example when the owner goes over the limit or leaves, kills the
-            // turret through its own health, so the normal death path and RevDeath play.
-            deploy.onUndeploy.AddListener(() => hc.Suicide());
 
             // Without SetStateOnHurt the turret never enters stun or flinch states.
             GameObject.Destroy(newBody.GetComponent<SetStateOnHurt>());
@@ -950,7 +945,9 @@ namespace WisadelMod.Survivors.Wisadel
             bool used = false;
             // Only projectiles carrying DetonateDawnTag, the special shot, mark this hit as "used"
             // for the component.
-            DetonateDawnTag tag = damageReport.damageInfo.inflictor.GetComponent<DetonateDawnTag>();
+            // Hits from item procs or orbs may carry no inflictor.
+            GameObject inflictor = damageReport.damageInfo.inflictor;
+            DetonateDawnTag tag = inflictor ? inflictor.GetComponent<DetonateDawnTag>() : null;
             if (tag != null) used = true;
 
             component.OnDamageDealt(damageReport, used);

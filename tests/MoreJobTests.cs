@@ -12,12 +12,13 @@ namespace WisadelMod.Tests
     public class MoreJobTests
     {
         [Fact]
-        public void AiWisadelHoldsDoubleTapInRangeAndPlacesARevenantFarther()
+        public void AiWisadelBombsThenHoldsDoubleTapInRangeAndPlacesARevenantFarther()
         {
             Host.Start();
             CharacterBody player = Host.Player();
             Game.SpawnAi("WisadelMonsterMaster", new Vector3(0f, 0f, 12f));
             Game.Tick(1.5f);
+            Assert.Equal(1, Host.Count("projectile WisadelBomb"));
             Assert.True(Host.Count("projectile WisadelProjectile") >= 4);
             Assert.True(player.healthComponent.health < 110f);
             Assert.Empty(Host.Revenants());
@@ -40,6 +41,15 @@ namespace WisadelMod.Tests
 
             Assert.True(ai.transform.position.z < 35f);
             Assert.Equal(0, Host.Count("projectile"));
+
+            // Closer than 15 units with no skill ready, she backs away.
+            Host.Start();
+            Host.Player();
+            ai = Game.SpawnAi("WisadelMonsterMaster", new Vector3(0f, 0f, 5f)).GetBody();
+            Game.Step(1);
+            ai.skillLocator.secondary.stock = ai.skillLocator.special.stock = 0;
+            Game.Tick(1f);
+            Assert.True(ai.transform.position.z > 6f);
         }
 
         [Fact]

@@ -75,7 +75,7 @@ namespace WisadelMod.Tests
             Game.Step(1);
 
             Assert.Equal(1, Host.Count("effect RevBeamBlitzEffect"));
-            Assert.Equal(78f, target.healthComponent.health);
+            Assert.Equal(46f, target.healthComponent.health);
             Assert.True(Host.Marked(target));
         }
     }

@@ -139,6 +139,12 @@ namespace WisadelMod.Tests
             Assert.InRange(detonations, 40, 80);
             Assert.Equal(detonations, Host.Count("sound Play_Detonate"));
             Assert.Equal(detonations, Host.Count("effect MarkDetonateEffect"));
+
+            // A hit from an item proc or orb carries no inflictor, and rolls all the same.
+            WisadelStaticValues.AddMarkTo(target, wisadel);
+            for (int hit = 0; hit < 100 && Host.Marked(target); hit++)
+                target.healthComponent.TakeDamage(new DamageInfo { attacker = wisadel.gameObject, damage = 1f });
+            Assert.False(Host.Marked(target));
         }
 
         [Fact]

@@ -28,7 +28,7 @@ namespace WisadelMod.Tests
             Assert.Equal(new[] { "Body", "Weapon", "Dawn" }, survivor.bodyPrefab.GetComponents<EntityStateMachine>().Select(m => m.customName));
 
             GameObject aiMaster = MasterCatalog.FindMasterPrefab("WisadelMonsterMaster");
-            Assert.Equal(new[] { "Double Tap", "Place Turret", "Bomb and Weave", "Enter Dawn", "Chase", "Flee" }, aiMaster.GetComponents<AISkillDriver>().Select(d => d.customName));
+            Assert.Equal(new[] { "Bomb and Weave", "Double Tap", "Place Turret", "Enter Dawn", "Chase", "Flee" }, aiMaster.GetComponents<AISkillDriver>().Select(d => d.customName));
             Assert.Equal(BodyCatalog.FindBodyPrefab("RevenantBody"), MasterCatalog.FindMasterPrefab("RevenantMaster").GetComponent<CharacterMaster>().bodyPrefab);
 
             Assert.Equal(new[] { "WisadelProjectile", "WisadelBomb", "WisadelBlitzProjectile" }, Game.content.projectilePrefabs.Select(p => p.name));

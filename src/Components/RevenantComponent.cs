@@ -26,6 +26,11 @@ namespace WisadelMod.Survivors.Wisadel.Components
         private IEnumerator Start()
         {
             body = GetComponent<CharacterBody>();
+            // Undeploying, for example when the owner goes over the limit or leaves, kills the
+            // turret through its own health, so the normal death path and RevDeath play. A
+            // listener added at run time stays on the object it was added to, so each turret
+            // adds its own.
+            GetComponent<Deployable>().onUndeploy.AddListener(() => body.healthComponent.Suicide());
             var turretMaster = body.master;
             var survivorMaster = turretMaster?.minionOwnership?.ownerMaster;
             var survivorBody = survivorMaster?.GetBody();
@@ -60,7 +65,7 @@ namespace WisadelMod.Survivors.Wisadel.Components
             // After one frame, turrets stay idle while dawn mode is on and fight on their own
             // otherwise.
             yield return null;
-            if (wisadelComponent.dawnMode) Deactivate();
+            if (wisadelComponent != null && wisadelComponent.dawnMode) Deactivate();
             else Reactivate();
         }
 

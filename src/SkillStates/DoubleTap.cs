@@ -119,7 +119,7 @@ namespace WisadelMod.Survivors.Wisadel.SkillStates
 
             Vector3 directionToTarget = (targetPoint - muzzleTransform.position).normalized;
 
-            ProjectileManager.instance.FireProjectile(projectilePrefab, muzzleTransform.position, Util.QuaternionSafeLookRotation(directionToTarget), gameObject, damageCoefficient * damageStat, 0f, RollCrit());
+            ProjectileManager.instance.FireProjectile(projectilePrefab, muzzleTransform.position, Util.QuaternionSafeLookRotation(directionToTarget), gameObject, damageCoefficient * damageStat, force, RollCrit());
         }
 
         public override InterruptPriority GetMinimumInterruptPriority()

@@ -74,7 +74,7 @@ namespace WisadelMod.Survivors.Wisadel.SkillStates
                 origin = aimRay.origin,
                 aimVector = aimRay.direction,
                 bulletCount = 1,
-                damage = 2f * damageStat,
+                damage = damageCoefficient * damageStat,
                 procCoefficient = 1f,
                 minSpread = 0f,
                 maxSpread = 0f,

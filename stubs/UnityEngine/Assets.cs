@@ -294,13 +294,14 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent
     {
-        private List<UnityAction> listeners = new List<UnityAction>();
+        // Listeners added at run time are not serialized: a copy of the object starts without them.
+        [NonSerialized] private List<UnityAction> listeners;
 
-        public void AddListener(UnityAction call) => listeners.Add(call);
+        public void AddListener(UnityAction call) => (listeners ??= new List<UnityAction>()).Add(call);
 
         public void Invoke()
         {
-            foreach (UnityAction listener in listeners.ToList()) listener();
+            foreach (UnityAction listener in listeners?.ToList() ?? new List<UnityAction>()) listener();
         }
     }
 }
