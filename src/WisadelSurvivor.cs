@@ -179,11 +179,11 @@ namespace WisadelMod.Survivors.Wisadel
 
         private void InitializeEffects()
         {
-            WisadelStaticValues.markDetonateEffect = SetupEffect("MarkDetonateEffect", true, 1f, 6f);
-            WisadelStaticValues.markDetonateDawnEffect = SetupEffect("MarkDetonateDawnEffect", true, 1f, 15f);
-            WisadelStaticValues.primaryHitEffect = SetupEffect("BulletHitEffect", true, 1f, 2.5f, "", false);
-            WisadelStaticValues.specialHitEffect = SetupEffect("BulletHitBlitzEffect", true, 2f, 20f, "Play_BlitzHit", false);
-            WisadelStaticValues.bombExplosionEffect = SetupEffect("BombExplosionEffect", true, 2f, 5.5f, "Play_BombExplosion", false);     //FUCKED because i need a 1 SECOND VFX TIME AND THATS IT. ANYTHING ELSE BREAKS KAPOW
+            WisadelStaticValues.markDetonateEffect = SetupEffect("MarkDetonateEffect", true, 1f, WisadelStaticValues.detonateRadius);
+            WisadelStaticValues.markDetonateDawnEffect = SetupEffect("MarkDetonateDawnEffect", true, 1f, WisadelStaticValues.detonateDawnRadius);
+            WisadelStaticValues.primaryHitEffect = SetupEffect("BulletHitEffect", true, 1f, WisadelStaticValues.primaryExplosionRadius, "", false);
+            WisadelStaticValues.specialHitEffect = SetupEffect("BulletHitBlitzEffect", true, 2f, WisadelStaticValues.specialExplosionRadius, "Play_BlitzHit", false);
+            WisadelStaticValues.bombExplosionEffect = SetupEffect("BombExplosionEffect", true, 2f, WisadelStaticValues.bombExplosionRadius, "Play_BombExplosion", false);     //FUCKED because i need a 1 SECOND VFX TIME AND THATS IT. ANYTHING ELSE BREAKS KAPOW
             WisadelStaticValues.smokeTrailEffect = SetupEffect("SmokeTrailEffect", false);
 
             //additional rev effects
@@ -316,7 +316,7 @@ namespace WisadelMod.Survivors.Wisadel
             pie.impactEffect = WisadelStaticValues.primaryHitEffect;
             // The primary shot explodes in a 2.5-unit radius, the same size its hit effect is
             // scaled to.
-            pie.blastRadius = 2.5f;
+            pie.blastRadius = WisadelStaticValues.primaryExplosionRadius;
 
             ProjectileDamage pd = newBulletProjectile.GetComponent<ProjectileDamage>();
             pd.damageType.damageType = DamageType.Generic;
@@ -349,7 +349,7 @@ namespace WisadelMod.Survivors.Wisadel
             pie.impactEffect = WisadelStaticValues.specialHitEffect;
             // The special's blast radius of 20 matches the scale of specialHitEffect. The collider
             // shrinks to 1 so the bolt itself stays small.
-            pie.blastRadius = 20f;
+            pie.blastRadius = WisadelStaticValues.specialExplosionRadius;
 
             ProjectileDamage pd = newBulletProjectile.GetComponent<ProjectileDamage>();
             pd.damageType.damageType = DamageType.Generic;
@@ -379,7 +379,7 @@ namespace WisadelMod.Survivors.Wisadel
             ProjectileImpactExplosion pie = newBombProjectile.GetComponent<ProjectileImpactExplosion>();
             pie.impactEffect = WisadelStaticValues.bombExplosionEffect;
             // This radius of 5.5 matches the scale of the bomb explosion effect.
-            pie.SetExplosionRadius(5.5f);
+            pie.SetExplosionRadius(WisadelStaticValues.bombExplosionRadius);
             // The bomb also carries BombMarkApplier on top of its explosion.
             newBombProjectile.AddComponent<BombMarkApplier>();
 

@@ -13,10 +13,6 @@ namespace WisadelMod.Survivors.Wisadel
             AddWisadelTokens();
         }
 
-        /// <summary>
-        /// The bomb and Revenant's Touch descriptions write this colour as a literal, so changing
-        /// it here does not reach them.
-        /// </summary>
         private static string markHex = "#9e2010";
         private static string specialHex = "#bf2eac";
 
@@ -61,7 +57,7 @@ namespace WisadelMod.Survivors.Wisadel
 
             #region Bombs
             Language.Add(prefix + "SKILL_BOMB_NAME", "Bomb and Weave");
-            Language.Add(prefix + "SKILL_BOMB_DESCRIPTION", $"Perform an evasive maneuver while throwing a bomb that deals <style=cIsDamage>{WisadelStaticValues.bombDamageCoefficient * 100f}% damage</style> and applies <color=#9e2010>Shadow's Mark</color>.");
+            Language.Add(prefix + "SKILL_BOMB_DESCRIPTION", $"Perform an evasive maneuver while throwing a bomb that deals <style=cIsDamage>{WisadelStaticValues.bombDamageCoefficient * 100f}% damage</style> and applies <color={WisadelTokens.markHex}>Shadow's Mark</color>.");
 
             Language.Add(prefix + "SKILL_BOMB_ALT", $"<style=cKeywordName><color={WisadelTokens.specialHex}>Assault</color></style><style=cSub>Ejects three bombs instead of one.</style>");
             #endregion
@@ -73,7 +69,7 @@ namespace WisadelMod.Survivors.Wisadel
 
             #region Projectiles
             Language.Add(prefix + "REVENANT_SHOOT_NAME", "Revenant's Touch");
-            Language.Add(prefix + "REVENANT_SHOOT_DESCRIPTION", $"Fires a ray dealing <style=cIsDamage>{WisadelStaticValues.revShotCoefficient * 100f}% damage</style> that applies <color=#9e2010>Shadow's Mark</color>.");
+            Language.Add(prefix + "REVENANT_SHOOT_DESCRIPTION", $"Fires a ray dealing <style=cIsDamage>{WisadelStaticValues.revShotCoefficient * 100f}% damage</style> that applies <color={WisadelTokens.markHex}>Shadow's Mark</color>.");
 
             #endregion
 

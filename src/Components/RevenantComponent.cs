@@ -143,7 +143,7 @@ namespace WisadelMod.Survivors.Wisadel.Components
                 origin = origin,
                 aimVector = direction,
                 bulletCount = 1u,
-                damage = 4f * baseState.damageStat,
+                damage = WisadelStaticValues.revRailgunCoefficient * baseState.damageStat,
                 procCoefficient = 1f,
                 minSpread = 0f,
                 maxSpread = 0f,

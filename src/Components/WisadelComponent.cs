@@ -70,7 +70,7 @@ namespace WisadelMod.Survivors.Wisadel.Components
         public bool ShouldDetonate()
         {
             // The roll is a 15 percent chance; passing the master lets its luck apply.
-            return Util.CheckRoll(15, base.GetComponent<CharacterBody>().master); 
+            return Util.CheckRoll(WisadelStaticValues.detonateChance, base.GetComponent<CharacterBody>().master); 
         }
 
         /// <summary>
@@ -85,12 +85,12 @@ namespace WisadelMod.Survivors.Wisadel.Components
             GameObject detEffect;
             if (dawnMode)
             {
-                radius = 15;
+                radius = WisadelStaticValues.detonateDawnRadius;
                 detEffect = WisadelStaticValues.markDetonateDawnEffect;
             }
             else
             {
-                radius = 6;
+                radius = WisadelStaticValues.detonateRadius;
                 detEffect = WisadelStaticValues.markDetonateEffect;
             }
 
@@ -102,7 +102,7 @@ namespace WisadelMod.Survivors.Wisadel.Components
                 inflictor = base.gameObject,
                 position = body.corePosition, 
                 radius = radius,
-                baseDamage = damageReport.damageInfo.damage * 3f,
+                baseDamage = damageReport.damageInfo.damage * WisadelStaticValues.detonateDamageMultiplier,
                 bonusForce = Vector3.zero,
                 procCoefficient = 1f,
                 falloffModel = BlastAttack.FalloffModel.None, 

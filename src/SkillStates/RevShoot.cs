@@ -80,7 +80,7 @@ namespace WisadelMod.Survivors.Wisadel.SkillStates
                 origin = muzzleTransform.position,
                 aimVector = aimRay.direction,
                 bulletCount = 1,
-                damage = 2f * damageStat,
+                damage = damageCoefficient * damageStat,
                 procCoefficient = 1f,
                 minSpread = 0f,
                 maxSpread = 0f,
@@ -112,7 +112,7 @@ namespace WisadelMod.Survivors.Wisadel.SkillStates
                 if (healthComponent != null)
                 {
                     // Each hit lasts 20 seconds and attaches a new visual.
-                    healthComponent.body.AddTimedBuff(WisadelStaticValues.markDebuff, 20);
+                    healthComponent.body.AddTimedBuff(WisadelStaticValues.markDebuff, WisadelStaticValues.markDuration);
 
                     AttachDebuffVisual(healthComponent);
                 }
