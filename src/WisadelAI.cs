@@ -102,26 +102,26 @@ namespace WisadelMod.Survivors.Wisadel
             // noRepeat stops this driver from being picked twice in a row.
             placeMonolith.noRepeat = true;
 
-            AISkillDriver revenant = masterPrefab.AddComponent<AISkillDriver>();
-            revenant.customName = "Enter Dawn";
-            revenant.skillSlot = SkillSlot.Special;
+            AISkillDriver enterDawn = masterPrefab.AddComponent<AISkillDriver>();
+            enterDawn.customName = "Enter Dawn";
+            enterDawn.skillSlot = SkillSlot.Special;
             // Like the secondary, this is only considered within 30 units and when the special is
             // ready.
-            revenant.requireSkillReady = true;
-            revenant.minDistance = 0f;
-            revenant.maxDistance = 30f;
-            revenant.selectionRequiresTargetLoS = false;
-            revenant.selectionRequiresOnGround = false;
-            revenant.selectionRequiresAimTarget = false;
-            revenant.maxTimesSelected = -1;
-            revenant.moveTargetType = AISkillDriver.TargetType.CurrentEnemy;
-            revenant.activationRequiresTargetLoS = false;
-            revenant.activationRequiresAimTargetLoS = false;
-            revenant.activationRequiresAimConfirmation = false;
-            revenant.movementType = AISkillDriver.MovementType.ChaseMoveTarget;
-            revenant.moveInputScale = 1f;
-            revenant.aimType = AISkillDriver.AimType.AtMoveTarget;
-            revenant.buttonPressType = AISkillDriver.ButtonPressType.Hold;
+            enterDawn.requireSkillReady = true;
+            enterDawn.minDistance = 0f;
+            enterDawn.maxDistance = 30f;
+            enterDawn.selectionRequiresTargetLoS = false;
+            enterDawn.selectionRequiresOnGround = false;
+            enterDawn.selectionRequiresAimTarget = false;
+            enterDawn.maxTimesSelected = -1;
+            enterDawn.moveTargetType = AISkillDriver.TargetType.CurrentEnemy;
+            enterDawn.activationRequiresTargetLoS = false;
+            enterDawn.activationRequiresAimTargetLoS = false;
+            enterDawn.activationRequiresAimConfirmation = false;
+            enterDawn.movementType = AISkillDriver.MovementType.ChaseMoveTarget;
+            enterDawn.moveInputScale = 1f;
+            enterDawn.aimType = AISkillDriver.AimType.AtMoveTarget;
+            enterDawn.buttonPressType = AISkillDriver.ButtonPressType.Hold;
 
             // Uses no skill. Beyond 15 units, it catches any target the skill drivers above
             // rejected and moves toward it; closer in, Flee below takes over.

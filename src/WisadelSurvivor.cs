@@ -942,15 +942,13 @@ namespace WisadelMod.Survivors.Wisadel
             // untouched.
             if (component == null) return;
 
-            bool used = false;
-            // Only projectiles carrying DetonateDawnTag, the special shot, mark this hit as "used"
-            // for the component.
+            // Only projectiles carrying DetonateDawnTag, the special shot, force the detonation.
             // Hits from item procs or orbs may carry no inflictor.
             GameObject inflictor = damageReport.damageInfo.inflictor;
             DetonateDawnTag tag = inflictor ? inflictor.GetComponent<DetonateDawnTag>() : null;
-            if (tag != null) used = true;
+            bool forceDetonate = tag != null;
 
-            component.OnDamageDealt(damageReport, used);
+            component.OnDamageDealt(damageReport, forceDetonate);
         }
 
         private static void OnRecalculateStats(On.RoR2.CharacterBody.orig_RecalculateStats orig, CharacterBody self)

@@ -131,7 +131,7 @@ namespace WisadelMod.Survivors.Wisadel.Components
             if (!body.skillLocator.primary.stateMachine.state.isAuthority) return;
 
             BaseState baseState = stateMachine.state as BaseState;
-            if (!(baseState is EntityState) || !baseState.isAuthority) return;
+            if (baseState == null || !baseState.isAuthority) return;
             
             // Deals four times the damage stat, for example 40 at a stat of 10, with a 2-unit
             // radius. With a stopperMask of 0 it passes through everything, up to where the world
@@ -156,7 +156,7 @@ namespace WisadelMod.Survivors.Wisadel.Components
                 stopperMask = 0
             };
 
-            attack.hitCallback = new BulletAttack.HitCallback(OnHit);
+            attack.hitCallback = OnHit;
 
             attack.Fire();
         }
@@ -167,13 +167,13 @@ namespace WisadelMod.Survivors.Wisadel.Components
         /// </summary>
         private bool OnHit(BulletAttack bulletAttack, ref BulletAttack.BulletHit hitInfo)
         {
-            bool val = BulletAttack.defaultHitCallback.Invoke(bulletAttack, ref hitInfo);
+            bool result = BulletAttack.defaultHitCallback(bulletAttack, ref hitInfo);
             if(hitInfo.hitHurtBox != null)
             {
                 HealthComponent hp = hitInfo.hitHurtBox.healthComponent;
                 if (hp != null) WisadelStaticValues.AddMarkTo(hp.body, body);
             }
-            return val;
+            return result;
         }
     }    
 }

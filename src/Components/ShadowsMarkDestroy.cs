@@ -15,8 +15,7 @@ namespace WisadelMod.Survivors.Wisadel.Components
             Transform parent = transform.GetParent();
             if(parent != null)
             {
-                RoR2.CharacterBody bod = parent.GetComponent<RoR2.CharacterBody>();
-                body = bod;
+                body = parent.GetComponent<RoR2.CharacterBody>();
             }
             if(body == null) Debug.LogWarning("[ShadowsMarkEffect]: Not linked to buff.");
         }

@@ -62,8 +62,7 @@ namespace WisadelMod.Survivors.Wisadel.Components
         {
             if (!damageReport.victimBody.HasBuff(WisadelStaticValues.markDebuff)) return;
             if (!ShouldDetonate() && !forceDetonate) return;
-            CharacterBody body = damageReport.victimBody;
-            body.RemoveBuff(WisadelStaticValues.markDebuff);
+            damageReport.victimBody.RemoveBuff(WisadelStaticValues.markDebuff);
             Detonate(damageReport);
         }
 

@@ -24,8 +24,8 @@ namespace WisadelMod.Survivors.Wisadel.SkillStates
         {
             base.OnEnter();
             
-            ChildLocator component = GetModelTransform().GetComponentInChildren<ChildLocator>();
-            if (component != null) muzzleTransform = component.FindChild("Peak");
+            ChildLocator childLocator = GetModelTransform().GetComponentInChildren<ChildLocator>();
+            if (childLocator != null) muzzleTransform = childLocator.FindChild("Peak");
             if (muzzleTransform == null)
             {
                 Debug.LogError("RevShoot: Could not find Peak!");

@@ -47,15 +47,14 @@ namespace WisadelMod.Survivors.Wisadel.SkillStates
         private void Fire()
         {
             Ray aimRay = GetAimRay();
-            // Despite the name, this holds the beam's end point: the ray's far end or the hit
-            // point.
-            Vector3 direction = aimRay.GetPoint(maxDistance);
+            // The beam ends at the ray's far end or at the hit point.
+            Vector3 endPoint = aimRay.GetPoint(maxDistance);
 
             var aimQuaternion = Util.QuaternionSafeLookRotation(aimRay.direction);
 
             if (Util.CharacterRaycast(gameObject, aimRay, out var hit, maxDistance, LayerIndex.world.mask | LayerIndex.entityPrecise.mask, QueryTriggerInteraction.UseGlobal))
             {
-                direction = hit.point;
+                endPoint = hit.point;
             }
 
             EffectManager.SpawnEffect(WisadelStaticValues.revMuzzleEffect, new EffectData
@@ -67,7 +66,7 @@ namespace WisadelMod.Survivors.Wisadel.SkillStates
             // The beam visual is spawned on every peer and travels to the aim point; OnHit
             // redirects it onto the body that was hit.
             beam = EffectManager.GetAndActivatePooledEffect(WisadelStaticValues.revBeamEffect, muzzleTransform.position, aimQuaternion).gameObject;
-            beam.GetComponent<WisadelMod.Survivors.Wisadel.Components.LerpToPos>().StartMovingTo(direction, 256f);
+            beam.GetComponent<WisadelMod.Survivors.Wisadel.Components.LerpToPos>().StartMovingTo(endPoint, 256f);
 
             // Only the authority fires the damaging bullet, so marks and hit visuals come from its
             // hits.
