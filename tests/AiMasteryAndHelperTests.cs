@@ -9,7 +9,7 @@ using Xunit;
 
 namespace WisadelMod.Tests
 {
-    public class MoreJobTests
+    public class AiMasteryAndHelperTests
     {
         [Fact]
         public void AiWisadelBombsThenHoldsDoubleTapInRangeAndPlacesARevenantFarther()
