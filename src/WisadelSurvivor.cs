@@ -894,8 +894,6 @@ namespace WisadelMod.Survivors.Wisadel
         {
             ModelSkinController skinController = prefabCharacterModel.gameObject.AddComponent<ModelSkinController>();
 
-            ChildLocator mainChildLocator = prefabCharacterModel.GetComponent<ChildLocator>();
-
             CharacterModel.RendererInfo[] defaultRendererinfos = prefabCharacterModel.baseRendererInfos;
 
             List<SkinDef> DefaultSkins = new List<SkinDef>();

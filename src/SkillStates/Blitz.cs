@@ -63,10 +63,9 @@ namespace WisadelMod.Survivors.Wisadel.SkillStates
         private void FireProjectile()
         {
             Ray aimRay = GetAimRay();
-            Quaternion aimQuaternion = Util.QuaternionSafeLookRotation(aimRay.direction);
 
             Vector3 targetPosition;
-            if (Util.CharacterRaycast(gameObject, new Ray(aimRay.origin, aimRay.direction), out RaycastHit raycastHit, 1000f, LayerIndex.world.mask | LayerIndex.entityPrecise.mask, QueryTriggerInteraction.UseGlobal))
+            if (Util.CharacterRaycast(gameObject, aimRay, out RaycastHit raycastHit, 1000f, LayerIndex.world.mask | LayerIndex.entityPrecise.mask, QueryTriggerInteraction.UseGlobal))
             {
                 targetPosition = raycastHit.point;
             }
